@@ -78,7 +78,7 @@ namespace FormPlugin_Dermatology.RESTApi
 
             public DermatologyFormResponse(Dermatology d)
             {
-                using (var dbc = new UnitOfWorkScope())
+                using (var dbc = new SecondOpinion.UnitOfWorkScope())
                 {
                     // ToList loads every document into memory before the filter runs, so the cost
                     // grows with the size of the Documents table.

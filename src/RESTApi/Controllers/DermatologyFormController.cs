@@ -74,7 +74,7 @@ namespace FormPlugin_Dermatology.RESTApi.Controllers
                             {
                                 _Log.Info("DermatologyFormController RESTAPI POST : Post() : (Duplicate Post found)");
                                 response = new DRACResponse.DermatologyFormResponse(derm);
-                                return Request.CreateResponse(iHttpStatus, response);
+                                return Request.CreateResponse(HttpStatusCode.OK, response);
                             }
                         }
                     }
