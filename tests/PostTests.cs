@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
+using System.Runtime.Serialization;
 using System.Web.Http;
 using FormPlugin_Dermatology;
 using FormPlugin_Dermatology.RESTApi;
@@ -12,11 +13,12 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// J8 and J1 in-process, through the controller and the form as the host calls them.
+    /// J8's checks, J1 and J11 in-process, through the controller, the form and the mock as their
+    /// callers use them.
     /// </summary>
     public class PostTests
     {
-        static DRACRequest.DermatologyFormRequest Form()
+        internal static DRACRequest.DermatologyFormRequest Form()
         {
             return new DRACRequest.DermatologyFormRequest
             {
@@ -25,7 +27,16 @@ namespace Tests
             };
         }
 
-        static HttpResponseMessage Post(DRACRequest.DermatologyFormRequest form, string authToken = DataContext.StartAuthToken)
+        /// <summary>
+        /// The form as the host holds it to call its methods. Mono's Page constructor would switch this
+        /// process to web configuration, which has no application here, so it is left out.
+        /// </summary>
+        internal static DermatologyForm Page()
+        {
+            return (DermatologyForm)FormatterServices.GetUninitializedObject(typeof(DermatologyForm));
+        }
+
+        internal static HttpResponseMessage Post(DRACRequest.DermatologyFormRequest form, string authToken = DataContext.StartAuthToken)
         {
             var controller = new DermatologyFormController { Request = new HttpRequestMessage() };
             controller.Request.SetConfiguration(new HttpConfiguration());
@@ -52,10 +63,18 @@ namespace Tests
         }
 
         [Fact]
+        public void MockDbContextQueriesItsArrayAndSavesNothing()
+        {
+            var mock = new MockDbContext { TestDermatologys = new[] { new Dermatology { DocumentID = 1 }, new Dermatology { DocumentID = 2, SkinCondition = "Dry" } } };
+            Assert.Equal("Dry", mock.Dermatologys.Single(d => d.DocumentID == 2).SkinCondition);
+            Assert.Throws<NotImplementedException>(() => mock.SaveChanges());
+        }
+
+        [Fact]
         public void InstallPluginRegistersOnce()
         {
-            new DermatologyForm().installPlugin();
-            new DermatologyForm().installPlugin();
+            Page().installPlugin();
+            Page().installPlugin();
             using (var scope = new SecondOpinion.UnitOfWorkScope())
             {
                 PAssembly assembly = Assert.Single(scope.DbContext.PAssemblys.Where(p => p.Namespece == "FormPlugin_Dermatology"));

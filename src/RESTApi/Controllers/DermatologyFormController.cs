@@ -259,6 +259,7 @@ namespace FormPlugin_Dermatology.RESTApi.Controllers
                             _Log.Info("DermatologyFormController RESTAPI POST : Post() : (Creating Dermatology)");
                             derm = formUow.DbContext.Create<Dermatology>();
                             derm.DocumentID = doc.DocumentID;
+                            derm.PostID = DermatologyFormRequest.PostID;
                             derm.FormType = DermatologyFormRequest.FormType ?? "";
                             derm.PregStatus = DermatologyFormRequest.PregStatus ?? "";
                             derm.HIVStatus = DermatologyFormRequest.HIVStatus ?? "";
