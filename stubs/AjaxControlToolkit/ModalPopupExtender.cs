@@ -21,10 +21,10 @@ namespace AjaxControlToolkit
                 "t=document.getElementById('{1}'),c=document.getElementById('{2}');" +
                 "if(t)t.onclick=function(){{p.style.display='block';return false;}};" +
                 "if(c)c.onclick=function(){{p.style.display='none';return false;}};}})();</script>",
-                ClientID(PopupControlID), ClientID(TargetControlID), ClientID(CancelControlID));
+                ClientIDOf(PopupControlID), ClientIDOf(TargetControlID), ClientIDOf(CancelControlID));
         }
 
-        string ClientID(string id)
+        string ClientIDOf(string id)
         {
             return NamingContainer.FindControl(id).ClientID;
         }

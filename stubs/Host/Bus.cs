@@ -38,6 +38,14 @@ namespace SecondOpinion
     {
         public static readonly SecondOpinionBus Instance = new SecondOpinionBus();
 
+        /// <summary>
+        /// The log goes to the console (the server's output).
+        /// </summary>
+        static SecondOpinionBus()
+        {
+            log4net.Config.BasicConfigurator.Configure();
+        }
+
         public string SessionName { get; set; }
 
         public ILog Log { get; } = LogManager.GetLogger(typeof(SecondOpinionBus));

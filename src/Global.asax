@@ -1,0 +1,1 @@
+<%@ Application Codebehind="Global.asax.cs" Inherits="FormPlugin_Dermatology.Global" Language="C#" %>
