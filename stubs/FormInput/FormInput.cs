@@ -30,7 +30,6 @@ namespace MediaFuture.Web.FormInput
     public class FormInputManager
     {
         Page _Page;
-        List<FormInputField> _Fields = new List<FormInputField>();
 
         public static FormInputManager InitInstance(Page page)
         {
@@ -43,18 +42,18 @@ namespace MediaFuture.Web.FormInput
         /// </summary>
         public void AddAndRegisterFormInputControls()
         {
-            _Fields.Clear();
-            Collect(_Page);
+            var fields = new List<FormInputField>();
+            Collect(_Page, fields);
             _Page.ClientScript.RegisterArrayDeclaration("formInputFields",
-                string.Join(",", _Fields.Select(f => "'" + f.ClientID + "'")));
+                string.Join(",", fields.Select(f => "'" + f.ClientID + "'")));
         }
 
-        void Collect(Control parent)
+        static void Collect(Control parent, List<FormInputField> fields)
         {
             foreach (Control c in parent.Controls)
             {
-                if (c is FormInputField && c.Visible) _Fields.Add((FormInputField)c);
-                Collect(c);
+                if (c is FormInputField && c.Visible) fields.Add((FormInputField)c);
+                Collect(c, fields);
             }
         }
     }

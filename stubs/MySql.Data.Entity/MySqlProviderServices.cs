@@ -111,8 +111,7 @@ namespace MySql.Data.MySqlClient
         static string StoreType(TypeUsage type)
         {
             Facet length;
-            bool sized = type.EdmType.Name == "varchar" && type.Facets.TryGetValue("MaxLength", false, out length);
-            return type.EdmType.Name + (sized ? "(" + type.Facets["MaxLength"].Value + ")" : "");
+            return type.EdmType.Name + (type.EdmType.Name == "varchar" && type.Facets.TryGetValue("MaxLength", false, out length) ? "(" + length.Value + ")" : "");
         }
 
         #endregion
@@ -272,13 +271,13 @@ namespace MySql.Data.MySqlClient
             var insert = tree as DbInsertCommandTree;
             if (insert != null)
             {
-                var sets = insert.SetClauses.Cast<DbSetClause>().ToList();
-                string sql = "INSERT INTO " + Quote(table) + " (" + string.Join(", ", sets.Select(s => Quote(((DbPropertyExpression)s.Property).Property.Name))) +
-                    ") VALUES (" + string.Join(", ", sets.Select(s => Sql(s.Value))) + ")";
+                var sets = insert.SetClauses.Cast<DbSetClause>().ToDictionary(s => ((DbPropertyExpression)s.Property).Property.Name, s => s.Value);
+                string sql = "INSERT INTO " + Quote(table) + " (" + string.Join(", ", sets.Keys.Select(Quote)) +
+                    ") VALUES (" + string.Join(", ", sets.Values.Select(Sql)) + ")";
                 if (insert.Returning == null) return sql;
                 // The new row: its keys as inserted, or the identity the server has just given.
                 var keys = set.ElementType.KeyMembers.Select(k => Quote(table) + "." + Quote(k.Name) + " = " +
-                    (sets.Where(s => ((DbPropertyExpression)s.Property).Property.Name == k.Name).Select(s => Sql(s.Value)).FirstOrDefault() ?? "LAST_INSERT_ID()"));
+                    (sets.ContainsKey(k.Name) ? Sql(sets[k.Name]) : "LAST_INSERT_ID()"));
                 return sql + "; SELECT " + Columns(insert.Returning) + from + string.Join(" AND ", keys);
             }
 
