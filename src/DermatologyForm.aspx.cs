@@ -190,8 +190,8 @@ namespace FormPlugin_Dermatology
         {
             using (SecondOpinion.UnitOfWorkScope scope = new SecondOpinion.UnitOfWorkScope())
             {
-                PAssembly assem = null;
-                if (!scope.DbContext.PAssemblys.Any(p => p.Namespece == "FormPlugin_Dermatology"))
+                PAssembly assem = scope.DbContext.PAssemblys.FirstOrDefault(p => p.Namespece == "FormPlugin_Dermatology");
+                if (assem == null)
                 {
                     assem = new PAssembly();
                     assem.DLL = "FormPlugin-Dermatology.dll";

@@ -288,7 +288,7 @@ namespace FormPlugin_Dermatology.RESTApi.Controllers
                             formUow.SaveChanges();
 
                             _Log.Info("DermatologyFormController RESTAPI POST : Post() : (Created Dermatology)");
-                            context.Clients.All.UpdateReview("Referral", derm.DocumentID.ToString());
+                            context.Clients.All.UpdateReview("Referral", referralID.ToString());
                         }
 
                         // Auditing
@@ -321,7 +321,7 @@ namespace FormPlugin_Dermatology.RESTApi.Controllers
                         nr.AuthToken = AuthToken;
                         SecondOpinion.ws.utility u = new SecondOpinion.ws.utility();
                         _Log.Info("DermatologyFormController RESTAPI POST : Post() : Sending SMS in another thread " + (u.sendNotifications(nr) ? "successful" : "failed"));
-                    });
+                    }).ContinueWith(t => _Log.Info("DermatologyFormController RESTAPI POST : Post() : Sending SMS Exception=" + t.Exception.ToString()), TaskContinuationOptions.OnlyOnFaulted);
                 }
 
                 return Request.CreateResponse(iHttpStatus, response);
