@@ -10,7 +10,7 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// J8, J7 and J10 against the plug-in's database on MariaDB, one test at a time.
+    /// The JSON post, delete and the plug-in database's creation against MariaDB, one test at a time.
     /// </summary>
     [Collection("database")]
     public class DatabaseTests

@@ -13,8 +13,8 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// J8's checks, J1 and J11 in-process, through the controller, the form and the mock as their
-    /// callers use them.
+    /// The JSON post's checks, the install and the mock in-process, through the controller, the form
+    /// and the mock as their callers use them.
     /// </summary>
     public class PostTests
     {
